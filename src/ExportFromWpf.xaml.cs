@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using MovieMaker.Common;
 using MovieMaker.Common.Utls;
 using MovieMaker.Communication;
@@ -386,7 +386,7 @@ public partial class ExportFromWpf : MetroView, IModalWindow
     private bool RegexFileName(string fileName)
     {
         //验证数据    
-        var regex = "(?!((^(con)$)|^(con)\\\\..*|(^(prn)$)|^(prn)\\\\..*|(^(aux)$)|^(aux)\\\\..*|(^(nul)$)|^(nul)\\\\..*|(^(com)[1-9]$)|^(com)[1-9]\\\\..*|(^(lpt)[1-9]$)|^(lpt)[1-9]\\\\..*)|^\\\\s+|.*\\\\s$)(^[^\\\\\\\\\\\\/\\\\:\\\\<\\\\>\\\\*\\\\?\\\\\\\\\\\\\"\\\\\\\\|]{1,255}$)";
+        var regex = @"(?!((^(con)$)|^(con)\..*|(^(prn)$)|^(prn)\..*|(^(aux)$)|^(aux)\..*|(^(nul)$)|^(nul)\..*|(^(com)[1-9]$)|^(com)[1-9]\..*|(^(lpt)[1-9]$)|^(lpt)[1-9]\..*)|^\s+|.*\s$)(^[^\\\/\:\<\>\*\?\""\|]{1,255}$)";
         return !string.IsNullOrWhiteSpace(fileName) && System.Text.RegularExpressions.Regex.IsMatch(fileName, regex);
     }
 

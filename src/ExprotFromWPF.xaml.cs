@@ -27,7 +27,7 @@ using MovieMaker.RegistModule.Impl;
 using MovieMaker.UICommon.Dialog;
 using MovieMaker.UICommon.Infrastructure;
 using MovieMaker.UICommon.ITF;
-using MVVMLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
 

@@ -120,6 +120,11 @@ namespace MovieMaker.ExportModule.ViewModels
 
         public string TrimDuration { get; set; }
 
+        /// <summary>
+        /// Invoked after ExecuteCancel has cancelled an export.
+        /// </summary>
+        public Action CancelExprotCallBack { get; set; }
+
         [TranslationAttribute("Common_Duration")]
         public string Duration_Name { get; private set; }
 
@@ -475,6 +480,22 @@ namespace MovieMaker.ExportModule.ViewModels
             CalcExportSize();
         }
 
+        /// <summary>
+        /// Stops the engine's consumer for this export's port.
+        /// </summary>
+        public void StopConsumer()
+        {
+            ApiClient.StopConsumer(_ePort);
+        }
+
+        /// <summary>
+        /// Called when the window has closed: restarts the consumer that StopConsumer stopped.
+        /// </summary>
+        public void Closed(int exitCode)
+        {
+            ApiClient.StartConsumer(_ePort);
+        }
+
         private void InitialCommands()
         {
             CancelCommand = new CommandBase(ExecuteCancel);
@@ -733,6 +754,7 @@ namespace MovieMaker.ExportModule.ViewModels
                 {
                     ApiClient.CancelExport();
                     IsExporting = false;
+                    CancelExprotCallBack?.Invoke();
                 }
             }
         }

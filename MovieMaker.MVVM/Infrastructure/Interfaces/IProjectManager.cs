@@ -1,0 +1,7 @@
+namespace MovieMaker.Infrastructure.Interfaces
+{
+    public interface IProjectManager
+    {
+        MovieMaker.Models.Model.ProjectManagementModel.ProjectManagementModel CurrentProject { get; set; }
+    }
+}
