@@ -7,7 +7,7 @@ using Xunit;
 namespace MovieMaker.ExportModule.Tests
 {
     /// <summary>
-    /// An export through ApiClient as the export window's view model runs it. Both tests use the
+    /// An export through ApiClient as the export window's view model runs it. The tests use the
     /// engine's one set of export callbacks, so they share this class and run one at a time.
     /// </summary>
     public class ApiClientExportTests : IDisposable
@@ -19,12 +19,16 @@ namespace MovieMaker.ExportModule.Tests
         public ApiClientExportTests()
         {
             ApiClient.SetExportEvent(result => _completed.TrySetResult(result), message => _completed.TrySetException(new IOException(message)), percentage => _percentage = percentage, elapsed => { });
-            ApiClient.Export(EPort.PC, _savePath, null, null, null, null, 1, "00:00:02", false, true, null, false);
         }
 
         public void Dispose()
         {
             File.Delete(_savePath);
+        }
+
+        private static void Export(string savePath)
+        {
+            ApiClient.Export(EPort.PC, savePath, null, null, null, null, 1, "00:00:02", false, true, null, false);
         }
 
         /// <summary>
@@ -39,6 +43,8 @@ namespace MovieMaker.ExportModule.Tests
         [Fact]
         public async Task ExportWritesTheFileAndCompletesAtOneHundredPercent()
         {
+            Export(_savePath);
+
             Assert.True(await Completion());
             Assert.Equal(100, _percentage);
             Assert.True(File.Exists(_savePath));
@@ -47,10 +53,19 @@ namespace MovieMaker.ExportModule.Tests
         [Fact]
         public async Task CancelDuringAnExportCompletesFalseAndLeavesNoFile()
         {
+            Export(_savePath);
             ApiClient.CancelExport();
 
             Assert.False(await Completion());
             Assert.False(File.Exists(_savePath));
+        }
+
+        [Fact]
+        public async Task AnEngineErrorReachesTheErrorCallbackInsteadOfCompletion()
+        {
+            Export(Path.Combine(_savePath, "no such folder", "movie.mp4"));
+
+            await Assert.ThrowsAsync<IOException>(Completion);
         }
     }
 }
