@@ -491,15 +491,13 @@ namespace MovieMaker.ExportModule
         }
 
         /// <summary>
-        /// Result is set before Close so that callers see true once the window closes.
+        /// Result is set before Close so that callers see true once the window closes. Close is
+        /// deferred so that it runs after a Closing event still in progress has unwound.
         /// </summary>
         private void ExportFinish()
         {
-            this.Dispatcher.Invoke(new Action(() =>
-            {
-                this.Result = true;
-                this.Close();
-            }));
+            this.Result = true;
+            this.Dispatcher.BeginInvoke(new Action(() => this.Close()));
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for the editor's engine, a renderer that is not rebuilt here. It answers the calls of the
 // export module from a timeline of its own (a 60 s video under 75 s of audio at 30 fps) and the
 // export config in ExportConfig.json beside it; an export writes a placeholder file.
+using MovieMaker.Common.Utls;
 using MovieMaker.Communication;
 using MovieMaker.Models;
 using MovieMaker.Models.Model.Export;
@@ -46,7 +47,7 @@ namespace MovieMaker.Bridge
                     return Answer(_exportConfig.Value);
                 case "Export.GetPlatformVideoDecoder":
                     var items = ((ExportConfigPlatformType)request.Data).Items;
-                    return Answer(_exportConfig.Value.VideoDecoders.Where(d => items.Any(i => i.VideoDecoder == d.Name || i.VideoDecoder == d.DecodeAccelName)).ToList());
+                    return Answer(CloneUtl.DeepClone(_exportConfig.Value.VideoDecoders.Where(d => items.Any(i => i.VideoDecoder == d.Name || i.VideoDecoder == d.DecodeAccelName)).ToList()));
                 case "Export.CalcExportSize":
                     return Answer(CalcExportSize((ExportConfigEntity)request.Data));
                 case "Export.Export":
