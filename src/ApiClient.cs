@@ -265,8 +265,8 @@ namespace MovieMaker.ExportModule
         }
 
         /// <summary>
-        /// Unlike the other methods this does not check Code. A null or wrong-typed Data throws
-        /// NullReferenceException.
+        /// Unlike the other methods this does not check Code. A null or wrong-typed Data reports
+        /// that trimming is not allowed, with a maxTime of 0.
         /// </summary>
         public static bool CanTrimAudio(EPort ePort, out int maxTime)
         {
@@ -278,9 +278,9 @@ namespace MovieMaker.ExportModule
 
             var resData = res.Data as ExportCanTrimAudioResponse;
 
-            maxTime = resData.MaxTime;
+            maxTime = resData?.MaxTime ?? 0;
 
-            return resData.CanTrim;
+            return resData?.CanTrim ?? false;
         }
     }
 }

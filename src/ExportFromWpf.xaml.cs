@@ -292,13 +292,10 @@ public partial class ExportFromWpf : MetroView, IModalWindow
 
     private void ExportFinish()
     {
-        // The export callbacks may arrive off the UI thread, so Result and Close are marshalled
-        // through the Dispatcher.
-        Dispatcher.Invoke(() =>
-        {
-            Result = true;
-            this.Close();
-        });
+        // Result is set at once. The export callbacks may arrive off the UI thread or while a
+        // Closing event is in progress, so Close is queued through the Dispatcher.
+        Result = true;
+        Dispatcher.BeginInvoke(new Action(() => this.Close()));
     }
 
     private void ShowDialogMessageAction(string message)
@@ -350,9 +347,8 @@ public partial class ExportFromWpf : MetroView, IModalWindow
     protected override void OnClosed(EventArgs e)
     {
         base.OnClosed(e);
-        // The callback receives DialogResult, which defaults to false when unset, not the Result
-        // property set by ExportFinish.
-        _onWindowClosed?.Invoke(DialogResult.GetValueOrDefault());
+        // The callback receives the Result property set by ExportFinish, false when unset.
+        _onWindowClosed?.Invoke(Result.GetValueOrDefault());
     }
 
     private void ImageTrimAudio_MouseUp(object sender, MouseButtonEventArgs e)
@@ -411,9 +407,9 @@ public partial class ExportFromWpf : MetroView, IModalWindow
         double drivesAvailableFreeSpace = 0;
         foreach (var t in drives)
         {
-            // Matches by exact root string, for example "C:\\". If no drive matches, free space
-            // stays 0 and any positive size fails the check.
-            if (t.Name == pathRoot)
+            // Matches by root string in any case, for example "C:\\". If no drive matches, free
+            // space stays 0 and any positive size fails the check.
+            if (string.Equals(t.Name, pathRoot, StringComparison.OrdinalIgnoreCase))
             {
                 // Bytes become MB; for example 5368709120 bytes gives 5120 MB, to compare with
                 // fileSize, which is also in MB.

@@ -55,8 +55,7 @@ namespace MovieMaker.ExportModule
                 var startInfo = new System.Diagnostics.ProcessStartInfo("explorer.exe")
                 {
                     WindowStyle = System.Diagnostics.ProcessWindowStyle.Normal,
-                    Arguments = "/select,\"" + _OpenFolderPath + "\"",
-                    Verb = "runas"
+                    Arguments = "/select,\"" + _OpenFolderPath + "\""
                 };
 
                 System.Diagnostics.Process.Start(startInfo);

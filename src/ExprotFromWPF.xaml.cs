@@ -89,7 +89,7 @@ namespace MovieMaker.ExportModule
                 // Drive names carry a trailing separator ("C:\"), matching what GetPathRoot
                 // returns for a local path. With no matching drive the free space stays 0, so any
                 // positive size fails the check.
-                if ( driveInfo.Name == pathRoot )
+                if ( string.Equals( driveInfo.Name, pathRoot, StringComparison.OrdinalIgnoreCase ) )
                 {
                     AvailableFreeSpace = driveInfo.TotalFreeSpace / ( 1024 * 1024 );
                 }
@@ -163,7 +163,7 @@ namespace MovieMaker.ExportModule
 
             try
             {
-                this.stopConsumerTask.Wait();
+                this.stopConsumerTask?.Wait();
             }
             finally
             {
@@ -466,7 +466,7 @@ namespace MovieMaker.ExportModule
                 if (this.CurrentProject.TplType == "photoalbum")
                 {
                     var rectFrames = operationLogs._videos.FirstOrDefault() as AddMultClipContent;
-                    clips.AddRange(rectFrames?.SubClips.OfType<AddClipContent>().ToList());
+                    clips.AddRange(rectFrames?.SubClips.OfType<AddClipContent>() ?? Enumerable.Empty<AddClipContent>());
                     clips.AddRange(operationLogs._Audios.Select(a => a.ClipData));
                 }
                 else
@@ -570,8 +570,8 @@ namespace MovieMaker.ExportModule
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);
-            // DialogResult rather than Result is passed on, and a null DialogResult becomes false.
-            this.OnWindowClosed?.Invoke(this.DialogResult.GetValueOrDefault());
+            // Result, which ExportFinish sets, is passed on, and a null Result becomes false.
+            this.OnWindowClosed?.Invoke(this.Result.GetValueOrDefault());
         }
 
         /// <summary>

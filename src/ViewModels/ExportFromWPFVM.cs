@@ -349,7 +349,7 @@ namespace MovieMaker.ExportModule.ViewModels
             get { return _selectedDecoderFame; }
             set
             {
-                if (SetProperty(ref _selectedDecoderFame, value))
+                if (SetProperty(ref _selectedDecoderFame, value) && value != null)
                 {
                     PlatFormTypeItem.FameRate = _selectedDecoderFame.Value;
                 }
@@ -388,9 +388,10 @@ namespace MovieMaker.ExportModule.ViewModels
                     {
                         // The chosen resolution is copied into a fresh TypeItem, so later edits to
                         // PlatFormTypeItem do not write back into the shared config item. If no
-                        // item matches the resolution, item is null.
-                        var item = SelectedFormatType.Items.FirstOrDefault(x => x.Resolution == value.value);
+                        // item matches the resolution, the current item is copied instead.
+                        var item = SelectedFormatType.Items.FirstOrDefault(x => x.Resolution == value.value) ?? PlatFormTypeItem;
                         PlatFormTypeItem = item.DeepCopy<TypeItem>();
+                        PlatFormTypeItem.Resolution = value.value;
                         SetDefaultDecoderBit();
                         // 计算预估大小
                         CalcExportSize();
@@ -679,8 +680,8 @@ namespace MovieMaker.ExportModule.ViewModels
             }
             else
             {
-                // If PlatFormTypeItem.FameRate matches none of the four entries, Find returns null
-                // and the SelectedDecoderFame setter then reads Value on null.
+                // If PlatFormTypeItem.FameRate matches none of the four entries, Find returns null,
+                // no entry is selected and the item keeps its frame rate.
                 SelectedDecoderFame = FameRateCollection.Find(t => t.Value == PlatFormTypeItem.FameRate);
                 FameRateVisibility = Visibility.Visible;
             }
@@ -880,9 +881,9 @@ namespace MovieMaker.ExportModule.ViewModels
                         Resolution = settingsVm.SelectedResolution?.value,
                         VideoDecoder = settingsVm.SelectedVideoDecoder?.Name
                     };
-                    // The frame rate from the settings dialog replaces the copied one;
-                    // InitialSelectList then syncs the lists with the new item.
-                    PlatFormTypeItem.FameRate = settingsVm.SelectedDecoderFame.Value;
+                    // The frame rate from the settings dialog, when one is chosen, replaces the
+                    // copied one; InitialSelectList then syncs the lists with the new item.
+                    PlatFormTypeItem.FameRate = settingsVm.SelectedDecoderFame?.Value ?? PlatFormTypeItem.FameRate;
                     InitialSelectList();
                 }
                 settingsVm.Dispose();

@@ -437,7 +437,7 @@ namespace MovieMaker.ExportModule.ViewModels
                     _resolutionList = _selectedVideoDecoder.Resolutions;
                 }
 
-                _selectedResolution = ResolutionList.FirstOrDefault(t => t.value == PlatFormTypeItem.Resolution);
+                _selectedResolution = ResolutionList?.FirstOrDefault(t => t.value == PlatFormTypeItem.Resolution);
 
                 if (_selectedResolution == null)
                 {
