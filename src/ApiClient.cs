@@ -40,7 +40,7 @@ namespace MovieMaker.ExportModule
         /// The first item is the bare number and the second is the display label, e.g. 30 gives
         /// ("30", "30 fps"). On failure both carry 0.
         /// </summary>
-        public static Tuple<string, string> GetDefauleFrameRate()
+        public static Tuple<string, string> GetDefaultFrameRate()
         {
             var rate = 0.0;
             var response = Entry.Instance.CallApi(new RequestEntity()
@@ -181,7 +181,7 @@ namespace MovieMaker.ExportModule
         /// <summary>
         /// Returns the engine's string on success and an empty string on failure.
         /// </summary>
-        public static string ConverImage(MaterialModel materialModel)
+        public static string ConvertImage(MaterialModel materialModel)
         {
             var response = Entry.Instance.CallApi(new RequestEntity()
             {

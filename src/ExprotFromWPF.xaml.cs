@@ -275,10 +275,10 @@ namespace MovieMaker.ExportModule
         /// </summary>
         private void UpdateImageSize()
         {
-            var Height = this.imageBorder.ActualHeight;
-            var Width = this.imageBorder.ActualWidth;
-            var AspectRatio = this._isTemplateExport ? new AspectRatioModel() : m_projectManager.CurrentProject.AspectRatio;
-            var rect = ApiClient.ConverterRect(new Size(Width, Height), new Size(AspectRatio.RatioX, AspectRatio.RatioY));
+            var height = this.imageBorder.ActualHeight;
+            var width = this.imageBorder.ActualWidth;
+            var aspectRatio = this._isTemplateExport ? new AspectRatioModel() : m_projectManager.CurrentProject.AspectRatio;
+            var rect = ApiClient.ConverterRect(new Size(width, height), new Size(aspectRatio.RatioX, aspectRatio.RatioY));
             this.imageBorder.Width = rect.Width;
             this.imageBorder.Height = rect.Height;
         }
@@ -348,8 +348,8 @@ namespace MovieMaker.ExportModule
             {
                 #region------校验文件名-----------
                 // Both the binding's validation error and the regex must pass.
-                bool m_hasError = (bool)txtName.GetValue(Validation.HasErrorProperty);
-                if (!RegexFileName(viewModel.ExportName) || m_hasError)
+                bool hasError = (bool)txtName.GetValue(Validation.HasErrorProperty);
+                if (!RegexFileName(viewModel.ExportName) || hasError)
                 {
                     m_dialogService.ShowMessageDialog(
                             this,

@@ -547,7 +547,7 @@ namespace MovieMaker.ExportModule.ViewModels
         {
             if (!_isTemplateExport)
             {
-                var tupleFrame = ApiClient.GetDefauleFrameRate();
+                var tupleFrame = ApiClient.GetDefaultFrameRate();
                 _projectDefaultFrameRate = tupleFrame.Item1;
             }
             else
@@ -801,7 +801,7 @@ namespace MovieMaker.ExportModule.ViewModels
                 // This logs and records the folder even when the dialog was cancelled, using the
                 // name already held.
                 this._logger.Log(LogType.Debug, "choose Save File Path:" + ExportFullName, null);
-                RecodeExportPath(Path.GetDirectoryName(ExportFullName));
+                RecordExportPath(Path.GetDirectoryName(ExportFullName));
             }
             catch (Exception ex)
             {
@@ -833,7 +833,7 @@ namespace MovieMaker.ExportModule.ViewModels
 
             return fileName;
         }
-        private void RecodeExportPath(string savePath)
+        private void RecordExportPath(string savePath)
         {
             _userConfig.Set("ExportPath", savePath);
         }
@@ -1060,9 +1060,10 @@ namespace MovieMaker.ExportModule.ViewModels
             _exportCompleteAction = exportCompleteAction;
             IsExporting = true;
             IsExportEnabled = false;
-            // MP3 is exported without sound, by this flag; every other format keeps it.
-            bool isSound = SelectedFormatType.Name != "MP3";
-            ApiClient.Export(_ePort, ExportFullName, _selectedFormatType, PlatFormTypeItem, AudioDecoder, VideoDecoderItem, ExportSize, ExportDuration, IsTemplateExport, isSound, aspectRatio, IsTrimAudio);
+            // MP3, the audio-only format, is exported without video, by this flag; every other
+            // format, GIF included, has it.
+            bool hasVideo = SelectedFormatType.Name != "MP3";
+            ApiClient.Export(_ePort, ExportFullName, _selectedFormatType, PlatFormTypeItem, AudioDecoder, VideoDecoderItem, ExportSize, ExportDuration, IsTemplateExport, hasVideo, aspectRatio, IsTrimAudio);
         }
 
         private void ConverterImage(MaterialModel materialModel)
