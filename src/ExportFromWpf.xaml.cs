@@ -158,7 +158,7 @@ public partial class ExportFromWpf : MetroView, IModalWindow
 
     private void btnExport_Click(object sender, RoutedEventArgs e)
     {
-        m_logger.Log(LogType.Debug, $"export button click.", null);
+        m_logger.Log(LogType.Debug, "export button click.", null);
         if (!CheckMedia()) return;
         try
         {
@@ -215,7 +215,7 @@ public partial class ExportFromWpf : MetroView, IModalWindow
                 return;
             }
 
-            m_logger.Log(LogType.Debug, $"export vm export process.", null);
+            m_logger.Log(LogType.Debug, "export vm export process.", null);
             this.ViewModel.ExportProcess(_currentAspectRatioModel, ExportError, ExportFinish);
         }
         catch (Exception ex)
@@ -317,7 +317,7 @@ public partial class ExportFromWpf : MetroView, IModalWindow
 
     private void This_Activated(object sender, EventArgs e)
     {
-        m_logger.Log(LogType.Debug, $"Export From Activated", null);
+        m_logger.Log(LogType.Debug, "Export From Activated", null);
     }
 
     private void ExportFromWPF_StateChanged(object sender, EventArgs e)

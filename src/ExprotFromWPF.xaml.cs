@@ -259,8 +259,7 @@ namespace MovieMaker.ExportModule
             if (!this._isTemplateExport)
             {
                 this.panelImageTrimAudio.Visibility = Visibility.Visible;
-                var maxVideoLength = 0;
-                this.viewModel.CanTrimAudio = ApiClient.CanTrimAudio(EPort.PC, out maxVideoLength);
+                this.viewModel.CanTrimAudio = ApiClient.CanTrimAudio(EPort.PC, out var maxVideoLength);
                 // Only the part before the first '.' of the frame string is kept as TrimDuration.
                 this.viewModel.TrimDuration = FrameUtil.ConvertToFrameString(maxVideoLength).Split('.')[0];
                 this.SetTrimAudioBtnEnable(this.viewModel.CanTrimAudio);
@@ -457,9 +456,8 @@ namespace MovieMaker.ExportModule
             // checks the sub-clips of its first video clip rather than the clip itself.
             if (this.CurrentProject.Type != "Movie Template")
             {
-                var audiosClips = operationLogs._Audios.Select(a => a.ClipData);
                 clips.AddRange(operationLogs._videos);
-                clips.AddRange(audiosClips);
+                clips.AddRange(operationLogs._Audios.Select(a => a.ClipData));
             }
             else
             {
@@ -471,7 +469,7 @@ namespace MovieMaker.ExportModule
                 }
                 else
                 {
-                    clips.AddRange(operationLogs._videos.ToList());
+                    clips.AddRange(operationLogs._videos);
                     clips.AddRange(operationLogs._Audios.Select(a => a.ClipData));
                 }
             }

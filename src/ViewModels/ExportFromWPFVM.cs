@@ -105,7 +105,7 @@ namespace MovieMaker.ExportModule.ViewModels
             {
                 Position = 0,
                 OutName = "ExportCover",
-                OutPath = Path.Combine(PathUtils.TimeLineCachePath, System.IO.Path.Combine("ExportCache"))
+                OutPath = Path.Combine(PathUtils.TimeLineCachePath, "ExportCache")
             };
             // The cache folder is created up front so the screenshot can write its bitmap there.
             if (!Directory.Exists(_exportCover.OutPath))
@@ -1078,11 +1078,11 @@ namespace MovieMaker.ExportModule.ViewModels
                     return;
                 }
 
-                string path = Path.Combine(_exportCover.OutPath, _exportCover.OutName + ".bmp");
-                if (File.Exists(path))
+                imagePath = Path.Combine(_exportCover.OutPath, _exportCover.OutName + ".bmp");
+                if (File.Exists(imagePath))
                 {
-                    ConverterImageSource = ImageSourceUtil.GetImageSource(path);
-                    File.Delete(path);
+                    ConverterImageSource = ImageSourceUtil.GetImageSource(imagePath);
+                    File.Delete(imagePath);
                 }
             }
             catch (Exception ex)
