@@ -743,7 +743,7 @@ namespace MovieMaker.ExportModule.ViewModels
             _logger.Log(LogType.Debug, "cancel button command.", null);
             if (IsExporting)
             {
-                var flag = _dialogService.ShowMessageDialog(new DialogOptions
+                var confirmed = _dialogService.ShowMessageDialog(new DialogOptions
                 {
                     DialogTitle = LanguageExtend._T("Common_Error"),
                     Buttons = ButtonType.SaveCancel,
@@ -751,7 +751,7 @@ namespace MovieMaker.ExportModule.ViewModels
                 }, ref _dialogView);
                 // Only an explicit true from the dialog cancels; closing it or pressing the other
                 // button lets the export continue.
-                if (flag.HasValue && flag.Value)
+                if (confirmed.HasValue && confirmed.Value)
                 {
                     ApiClient.CancelExport();
                     IsExporting = false;
@@ -867,8 +867,8 @@ namespace MovieMaker.ExportModule.ViewModels
                 this._logger.Log(LogType.Debug, "setting vm init complete.", null);
                 settingsVm.FrameRateVisibility = _isTemplateExport ? Visibility.Collapsed : Visibility.Visible;
                 var settingView = new SettingsView(settingsVm);
-                var flag = settingView.ShowDialog();
-                if (flag.GetValueOrDefault())
+                var accepted = settingView.ShowDialog();
+                if (accepted.GetValueOrDefault())
                 {
                     VideoDecoderItem = settingsVm.SelectedDecoderBit;
                     // A new TypeItem keeps the current audio decoder, frame rate and level while

@@ -15,7 +15,7 @@ namespace MovieMaker.ExportModule.ViewModels
 {
     public class ExportSettingVM : TranslationViewModel
     {
-        private readonly string _defaultFameRate;
+        private readonly string _defaultFrameRate;
         private Visibility _frameRateVisibility;
         private ObservableCollection<ExportConfigDecoderItem> _decoderBitList;
 
@@ -49,7 +49,7 @@ namespace MovieMaker.ExportModule.ViewModels
 
         public List<FameRateConfig> FameRateCollection { get; } = new List<FameRateConfig>();
 
-        public ExportSettingVM(List<ExportConfigVideoDecoder> videoDecoderList, TypeItem platFormTypeItem, ExportConfigDecoderItem videoDecoderItem, List<FameRateConfig> fameRateCollection, string defaultFameRate, ILog logger)
+        public ExportSettingVM(List<ExportConfigVideoDecoder> videoDecoderList, TypeItem platFormTypeItem, ExportConfigDecoderItem videoDecoderItem, List<FameRateConfig> fameRateCollection, string defaultFrameRate, ILog logger)
         {
             _logger = logger;
 
@@ -59,7 +59,7 @@ namespace MovieMaker.ExportModule.ViewModels
                 // a null list here leaves frame-rate lookups in InitialSelectList with nothing to
                 // match.
                 FameRateCollection = fameRateCollection;
-                _defaultFameRate = defaultFameRate;
+                _defaultFrameRate = defaultFrameRate;
 
                 _videoDecoderList = videoDecoderList;
 
@@ -447,7 +447,7 @@ namespace MovieMaker.ExportModule.ViewModels
                 // Finds the quality band whose bit-rate range holds the saved rate. Both ends are
                 // inclusive: with Better at 4000–8000, a saved 8000 lands in Better unless an
                 // earlier band also covers 8000.
-                var q1 = _selectedResolution.Qualities.FirstOrDefault(t => t.GetMaxBitRate() >= VideoDecoderItem.BitRate && t.GetMinBitRate() <= VideoDecoderItem.BitRate);
+                var savedQuality = _selectedResolution.Qualities.FirstOrDefault(t => t.GetMaxBitRate() >= VideoDecoderItem.BitRate && t.GetMinBitRate() <= VideoDecoderItem.BitRate);
                 _selectedResolution.Qualities.ForEach(q =>
                 {
                     q.Items.ForEach(t =>
@@ -462,7 +462,7 @@ namespace MovieMaker.ExportModule.ViewModels
                 _selectedDecoderFame = FameRateCollection?.FirstOrDefault(t => t.Value == PlatFormTypeItem.FameRate);
 
                 // A null name, when no band covers the rate, clears all three quality choices.
-                SetQualityChooseByName(q1?.Name);
+                SetQualityChooseByName(savedQuality?.Name);
             }
             catch (Exception ex)
             {
@@ -503,7 +503,7 @@ namespace MovieMaker.ExportModule.ViewModels
                                                          ?.Items.FirstOrDefault(t => t.IsDefault);
 
                 // 預設 FameRate
-                SelectedDecoderFame = FameRateCollection.FirstOrDefault(t => t.Value == _defaultFameRate);
+                SelectedDecoderFame = FameRateCollection.FirstOrDefault(t => t.Value == _defaultFrameRate);
             }
             catch (Exception ex)
             {
