@@ -1,6 +1,7 @@
 using MovieMaker.Communication;
 using System;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -26,8 +27,13 @@ namespace MovieMaker.ExportModule.Tests
             File.Delete(_savePath);
         }
 
+        /// <summary>
+        /// Starts an export with no synchronization context, so the engine calls back in order on
+        /// its worker, as a WPF dispatcher would: xunit's context runs posted callbacks in parallel.
+        /// </summary>
         private static void Export(string savePath)
         {
+            SynchronizationContext.SetSynchronizationContext(null);
             ApiClient.Export(EPort.PC, savePath, null, null, null, null, 1, "00:00:02", false, true, null, false);
         }
 
